@@ -1,3 +1,4 @@
+using MelsaRa.FileBackup.LibEngine.BusinessLogic;
 using MelsaRa.FileBackup.LibEngine.Messaging;
 using System;
 using System.IO;
@@ -30,6 +31,10 @@ namespace MelsaRa.FileBackup.LibEngine.Configuration
         public static string LanguageCulture { get; set; } = "";
         public static bool StartInBackground { get; set; }
         public static bool UpdateAvailable { get; private set; }
+        /// <summary>
+        /// The backup sets read from the target.
+        /// </summary>
+        public static BackupSetCache AllBackupSetsList { get; } = new BackupSetCache();
 
         /// <summary>
         /// Reads the settings, or creates and saves the defaults when there are none, then opens
@@ -104,6 +109,7 @@ namespace MelsaRa.FileBackup.LibEngine.Configuration
         public static void UpdateTargetPath(string path)
         {
             Settings.Target.SetPath(path);
+            AllBackupSetsList.Reset();
             Save(true);
         }
     }
