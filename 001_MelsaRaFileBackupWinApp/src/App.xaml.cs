@@ -47,7 +47,7 @@ namespace MelsaRa.FileBackup.WinApp
 
                     if (EULA_Init())
                     {
-                        Globals.Log?.Info(Properties.Resources.Log_AppStart, Product.ProductName, Product.VersionString);
+                        Globals.Log?.Info(WinApp.Properties.Resources.Log_AppStart, ProductVersion.ProductName, ProductVersion.VersionString);
                         if (fResult == false)
                         {
                             // With invalid arguments the error is logged and no main window is
@@ -93,7 +93,7 @@ namespace MelsaRa.FileBackup.WinApp
             try
             {
                 Globals.Log?.DeInitialize();
-                Globals.Log?.Info(Properties.Resources.Log_AppExits, Product.ProductName, Product.VersionString);
+                Globals.Log?.Info(WinApp.Properties.Resources.Log_AppExits, ProductVersion.ProductName, ProductVersion.VersionString);
             }
             catch
             {
@@ -104,14 +104,14 @@ namespace MelsaRa.FileBackup.WinApp
 
         void OnDispatcherUnhandledException(object sender, System.Windows.Threading.DispatcherUnhandledExceptionEventArgs e)
         {
-            MessageBox.Show(string.Format(Properties.Resources.Application_UnhandledException, e.Exception.Message, e.Exception.HResult),
-                Properties.Resources.Application_UnhandledException_Title, MessageBoxButton.OK, MessageBoxImage.Error);
+            MessageBox.Show(string.Format(WinApp.Properties.Resources.Application_UnhandledException, e.Exception.Message, e.Exception.HResult),
+                WinApp.Properties.Resources.Application_UnhandledException_Title, MessageBoxButton.OK, MessageBoxImage.Error);
         }
 
         private void ErrorWhenSavingConfigCallback(Exception ex)
         {
-            MessageBoxEx.Show(Properties.Resources.Application_ErrorWhenSavingConfigCallback,
-                Properties.Resources.Application_ErrorWhenSavingConfigCallback_Title, MessageBoxButton.OK, MessageBoxImage.Error);
+            MessageBoxEx.Show(WinApp.Properties.Resources.Application_ErrorWhenSavingConfigCallback,
+                WinApp.Properties.Resources.Application_ErrorWhenSavingConfigCallback_Title, MessageBoxButton.OK, MessageBoxImage.Error);
             SafeShutdown();
         }
 

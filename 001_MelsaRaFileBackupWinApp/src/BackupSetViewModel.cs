@@ -1,6 +1,5 @@
 using MelsaRa.FileBackup.LibEngine.BusinessLogic;
 using MelsaRa.FileBackup.LibEngine.DataStructures;
-using MelsaRa.FileBackup.LibUI.SettingsView;
 using MelsaRa.FileBackup.WinApp.Properties;
 using System;
 using System.Collections.Generic;

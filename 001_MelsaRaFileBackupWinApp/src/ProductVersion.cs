@@ -1,4 +1,5 @@
 using MelsaRa.FileBackup.WinApp.Properties;
+using System;
 using System.Reflection;
 
 namespace MelsaRa.FileBackup.WinApp

@@ -74,7 +74,7 @@ namespace MelsaRa.FileBackup.WinApp.Dialogs
         private void BackupJobItemVM_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
             // Only Source or Target changes re-evaluate whether OK is enabled.
-            if (e.PropertyName == nameof(BackupJobViewModel.Source) || e.PropertyName == nameof(BackupJobViewModel.Target))
+            if (e.PropertyName == nameof(BackupJobViewModel.Source) || e.PropertyName == nameof(BackupJobViewModel.TargetPath))
             {
                 UpdateDialog();
             }
@@ -104,7 +104,7 @@ namespace MelsaRa.FileBackup.WinApp.Dialogs
 
         private void UpdateDialog()
         {
-            var isTargetValid = FileOperations.DirectoryExists(BackupJobItemVM.Source);
+            var isTargetValid = IsFileSource ? FileOperations.Exists(BackupJobItemVM.Source) : FileOperations.DirectoryExists(BackupJobItemVM.Source);
             OK.IsEnabled = isTargetValid;
         }
 

@@ -77,6 +77,11 @@ namespace MelsaRa.FileBackup.WinApp.ViewModels
             }
             foreach (BackupJob job in AppConfig.Settings.BackupJobs)
             {
+                // The filter keeps the sets of jobs whose source contains it, as in the jobs grid.
+                if (!string.IsNullOrEmpty(Filter) && job.SourcePath.IndexOf(Filter, StringComparison.CurrentCultureIgnoreCase) < 0)
+                {
+                    continue;
+                }
                 foreach (BackupSet item in job.BackupSetList)
                 {
                     // The job ID travels with each set so the owning job can be looked up when the
