@@ -162,5 +162,22 @@ namespace MelsaRa.FileBackup.Tests
             Assert.Equal(2, entries.Count(e => e.Category == "Success"));
             Assert.Equal(Path.Combine(Source, "d.mp3"), Assert.Single(entries, e => e.Category == "FileWasDeleted").Text);
         }
+    
+        [Fact]
+        public void ReadyMadeJobsAreHiddenWhenRemovedAndKeepTheirIdWhenAddedAgain()
+        {
+            var folders = new List<string> { Source, Path.Combine(Source, "Sub") };
+            var added = BackupJobCollection.SetFolders(folders, true);
+            Assert.Equal(folders, added.Select(j => j.Source));
+            Assert.Empty(BackupJobCollection.SetFolders(folders, true));
+
+            BackupJobCollection.SetFolders(folders, false);
+            Assert.All(added, j => Assert.False(j.Visible));
+            Assert.Equal(2, AppConfig.Settings.BackupJobs.Count);
+
+            var again = BackupJobCollection.SetFolders(folders, true);
+            Assert.Equal(added.Select(j => j.ID), again.Select(j => j.ID));
+            Assert.All(again, j => Assert.True(j.Visible && j.Enabled));
+        }
     }
 }

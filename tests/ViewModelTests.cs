@@ -84,6 +84,17 @@ namespace MelsaRa.FileBackup.Tests
         }
 
         [Fact]
+        public void EulaTextIsTheResourceTheDialogAsksFor()
+        {
+            string name = "MelsaRa.FileBackup.WinApp.Resources.eula." + WinApp.Properties.Resources.EULA_File;
+            using (var stream = typeof(ProductVersion).Assembly.GetManifestResourceStream(name))
+            {
+                Assert.NotNull(stream);
+                Assert.Contains("<b>", new StreamReader(stream).ReadToEnd());
+            }
+        }
+
+        [Fact]
         public void FileExtensionsAreNormalisedOrDropped()
         {
             var vm = new FileGroupViewModel(new FileGroup());
