@@ -50,7 +50,9 @@ namespace LicenseServer
 
         public void Dispose()
         {
+            Listener.Stop();
             Listener.Close();
+            Thread.Join(5000);
         }
     }
 
