@@ -156,37 +156,31 @@ namespace MelsaRa.FileBackup.LibEngine.BusinessLogic
         private void Restore(FileObject restoreTree, string restoreFolder)
         {
             Status.RestoreTargetPath = restoreFolder;
-            var files = new List<KeyValuePair<FileObject, BackupSet>>();
+            var invalidChars = Path.GetInvalidFileNameChars();
+            var files = new List<(FileObject File, BackupSet BackupSet, string Destination)>();
             foreach (var setNode in restoreTree.Children.Where(c => c.BackupSet != null))
             {
                 foreach (var sourceNode in setNode.Children)
                 {
+                    // A folder's files go below a folder named like the source node; a file job's
+                    // file goes straight into the restore folder.
+                    string folder = sourceNode.IsFolder ? new string(sourceNode.Name.Where(c => !invalidChars.Contains(c)).ToArray()) : "";
                     foreach (var file in sourceNode.GetEnabledFiles())
                     {
-                        files.Add(new KeyValuePair<FileObject, BackupSet>(file, setNode.BackupSet));
+                        files.Add((file, setNode.BackupSet, Path.Combine(restoreFolder, folder, file.RelativePath)));
                         Status.TotalFiles.Add(file.Length);
                     }
                 }
             }
             ProgressCallback?.Invoke(Status.Clone());
-            var invalidChars = Path.GetInvalidFileNameChars();
             foreach (var item in files)
             {
                 if (!WaitUnlessCancelled())
                 {
                     break;
                 }
-                var backupSet = item.Value;
-                string destination = item.Key.RelativePath;
-                if (backupSet.SourceType == BackupJob.Type.Folder)
-                {
-                    string source = FileOperations.RemoveLastDirectorySeperator(backupSet.Source);
-                    string folderName = Path.GetFileName(source);
-                    folderName = new string((folderName.Length > 0 ? folderName : source).Where(c => !invalidChars.Contains(c)).ToArray());
-                    destination = Path.Combine(folderName, destination);
-                }
-                var restored = new BackupSetFile { LastWriteTimeUtc = item.Key.LastWriteTimeUtc };
-                CopyFile(Path.Combine(backupSet.FilesPath, item.Key.RelativePath), Path.Combine(restoreFolder, destination), item.Key.Length, restored);
+                var restored = new BackupSetFile { LastWriteTimeUtc = item.File.LastWriteTimeUtc };
+                CopyFile(Path.Combine(item.BackupSet.FilesPath, item.File.RelativePath), item.Destination, item.File.Length, restored);
             }
         }
 
