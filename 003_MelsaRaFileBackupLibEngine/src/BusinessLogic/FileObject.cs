@@ -86,7 +86,7 @@ namespace MelsaRa.FileBackup.LibEngine.BusinessLogic
         /// </summary>
         public IEnumerable<FileObject> GetEnabledFiles()
         {
-            return (IsFile && Children.Count == 0 ? new[] { this } : GetFiles()).Where(f => f.IsEnabled);
+            return (IsFile ? new[] { this } : GetFiles()).Where(f => f.IsEnabled);
         }
 
         public long ChildrenCount => GetFiles().LongCount();
