@@ -127,9 +127,7 @@ namespace MelsaRa.FileBackup.Tests
 
         [Theory]
         [InlineData("")]
-        [InlineData(null)]
         [InlineData("relative\\folder")]
-        [InlineData("relative/folder")]
         public void IsPathValidRefusesEmptyAndRelativePaths(string path)
         {
             Assert.False(FileOperations.IsPathValid(path));

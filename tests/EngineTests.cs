@@ -95,6 +95,10 @@ namespace MelsaRa.FileBackup.Tests
             var first = AddJob(Path.Combine(Source, "Sub"));
             var second = AddJob(Path.Combine(Source, "a.txt"), BackupJob.Type.File);
             Backup(first, second);
+            // A folder not named like a run is not read, even when it holds a copy of a set.
+            string copy = Path.Combine(Target, "Copy", "Set");
+            Directory.CreateDirectory(copy);
+            File.Copy(Path.Combine(first.GetAllBackups().Single().Path, BackupSet.IndexFilename), Path.Combine(copy, BackupSet.IndexFilename));
 
             AppConfig.AllBackupSetsList.Reset();
             var sets = first.GetAllBackups().Concat(second.GetAllBackups()).ToList();

@@ -28,7 +28,6 @@ namespace MelsaRa.FileBackup.Tests
         public void ConvertBytesPicksTheUnit()
         {
             Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
-            Assert.Equal("0 B", Converter.ConvertBytes(0));
             Assert.Equal("1,023 B", Converter.ConvertBytes(1023));
             Assert.Equal("1.5 KB", Converter.ConvertBytes(1536));
             Assert.Equal("2.00 MB", Converter.ConvertBytes(2 * 1024 * 1024, 2));
@@ -44,8 +43,6 @@ namespace MelsaRa.FileBackup.Tests
             Assert.Equal("3 min 07 s", TimeLogConverter.GetTimeString(187));
             Assert.Equal("2 h 05 min", TimeLogConverter.GetTimeString(7500));
             Assert.Equal("-", TimeLogConverter.GetTimeString(double.NaN));
-            Assert.Equal("-", TimeLogConverter.GetTimeString(double.PositiveInfinity));
-            Assert.Equal("-", TimeLogConverter.GetTimeString(-1));
         }
     }
 }

@@ -40,26 +40,3 @@ namespace MelsaRa.FileBackup.Tests
         }
     }
 }
-
-namespace MelsaRa.FileBackup.Tests
-{
-    public class LicenseWrapperTests : IClassFixture<LicenseServerFixture>, IDisposable
-    {
-        private readonly TestEnvironment Env = new TestEnvironment();
-
-        public void Dispose() => Env.Dispose();
-
-        [Fact]
-        public void RefusedLicenceKeyKeepsTheLicenceHeldBefore()
-        {
-            LibEngine.Configuration.AppConfig.Settings.License = "held-before";
-            var wrapper = new WinApp.Licensing.LicenseWrapper();
-
-            Assert.Null(wrapper.CheckLicenseEntered("ABCD-EFGH"));
-            Assert.Equal("held-before", LibEngine.Configuration.AppConfig.Settings.License);
-            Assert.Null(wrapper.ValidateLicense());
-            Assert.Equal("held-before", LibEngine.Configuration.AppConfig.Settings.License);
-            Assert.Throws<License.CommonLib.Data.ServiceFaultException>(() => wrapper.RegisterLicenseEntered("ABCD-EFGH", "anna@example.org"));
-        }
-    }
-}

@@ -431,6 +431,9 @@ namespace MelsaRa.FileBackup.WinApp
                 Globals.Log?.Info(viewType == ProgressControl.ViewType.Backup
                     ? (cancelled ? Properties.Resources.Log_BackupCanceledByUser : Properties.Resources.Log_BackupFinished)
                     : (cancelled ? Properties.Resources.Log_RestoreCanceledByUser : Properties.Resources.Log_RestoreFinished));
+                BackupSetList.Update(reloadBackupItems: true);
+                BackupJobsList.Update();
+                BackupJobsList.RunScan(null);
                 progressControl.FinishRun(cancelled);
             }));
             progressControl.Init(viewType);
@@ -442,7 +445,7 @@ namespace MelsaRa.FileBackup.WinApp
 
         /// <summary>
         /// Shuts the computer down when the run asked for it; otherwise OK goes back to the
-        /// dashboard with the jobs rescanned and the backups read again.
+        /// dashboard. The jobs are rescanned and the backups read again when the run finishes.
         /// </summary>
         private void RunFinished(bool finished, bool shutdown)
         {
@@ -452,9 +455,6 @@ namespace MelsaRa.FileBackup.WinApp
                 System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("shutdown", "/s /t 60") { UseShellExecute = false, CreateNoWindow = true });
                 return;
             }
-            BackupSetList.Update(reloadBackupItems: true);
-            BackupJobsList.Update();
-            BackupJobsList.RunScan(null);
             ShowTab(Tab_Dashboard);
         }
 

@@ -36,7 +36,7 @@ namespace MelsaRa.FileBackup.LibEngine
         }
 
         /// <summary>
-        /// A valid path is absolute and has no invalid characters; it need not exist.
+        /// A valid path is absolute, has no invalid characters and lies on a ready drive; it need not exist.
         /// </summary>
         public static bool IsPathValid(string path)
         {
@@ -54,12 +54,16 @@ namespace MelsaRa.FileBackup.LibEngine
             }
         }
 
+        /// <summary>
+        /// The drive that holds the path, or null when it is missing or not ready.
+        /// </summary>
         public static DriveInfo GetDriveInfo(string path)
         {
             try
             {
                 string root = Path.GetPathRoot(Path.GetFullPath(path));
-                return string.IsNullOrEmpty(root) ? null : new DriveInfo(root);
+                var driveInfo = string.IsNullOrEmpty(root) ? null : new DriveInfo(root);
+                return driveInfo != null && driveInfo.IsReady ? driveInfo : null;
             }
             catch
             {

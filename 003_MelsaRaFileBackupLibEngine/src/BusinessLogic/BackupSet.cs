@@ -1,6 +1,7 @@
 using MelsaRa.FileBackup.LibEngine.Configuration;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Xml.Serialization;
@@ -25,6 +26,7 @@ namespace MelsaRa.FileBackup.LibEngine.BusinessLogic
     {
         public const string IndexFilename = "BackupSet.xml";
         public const string FilesFolder = "Files";
+        public const string FolderNameFormat = "yyyyMMdd-HHmmss-fff";
         private static readonly XmlSerializer Serializer = new XmlSerializer(typeof(BackupSet));
 
         public string MachineName { get; set; } = Environment.MachineName;
@@ -50,7 +52,7 @@ namespace MelsaRa.FileBackup.LibEngine.BusinessLogic
 
         public static string GetFolderName(DateTime creationTime)
         {
-            return creationTime.ToString("yyyyMMdd-HHmmss-fff");
+            return creationTime.ToString(FolderNameFormat);
         }
 
         public void WriteIndex()
@@ -117,7 +119,8 @@ namespace MelsaRa.FileBackup.LibEngine.BusinessLogic
                     string target = BackupJob.TargetPath;
                     if (FileOperations.DirectoryExists(target))
                     {
-                        foreach (string runFolder in Directory.GetDirectories(target))
+                        // Only folders named like a run: a target at a drive root holds others too.
+                        foreach (string runFolder in Directory.GetDirectories(target).Where(f => DateTime.TryParseExact(Path.GetFileName(f), BackupSet.FolderNameFormat, CultureInfo.InvariantCulture, DateTimeStyles.None, out _)))
                         {
                             foreach (string setFolder in Directory.GetDirectories(runFolder))
                             {

@@ -12,7 +12,6 @@ namespace MelsaRa.FileBackup.LibEngine.ViewModel
         public DateTime? Time => LogEntry.Time == default(DateTime) ? (DateTime?)null : LogEntry.Time;
         public string Category => LogEntry.Category;
         public string Text => LogEntry.Text;
-        public bool IsError => LogEntry.Category == "Error";
 
         public LogEntryViewModel(LogEntry logEntry)
         {
