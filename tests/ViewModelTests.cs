@@ -101,6 +101,8 @@ namespace MelsaRa.FileBackup.Tests
             vm.FileExtensions = "jpg, png\r\nJPG,,";
             Assert.Equal(new[] { "JPG", "PNG" }, vm.FileGroup.FileExtensions);
             Assert.Equal("JPG, PNG", vm.FileExtensions);
+            vm.FileExtensions = "jpg\r\n.png";
+            Assert.Null(vm.FileGroup.FileExtensions);
             vm.FileExtensions = "jpg;.png";
             Assert.Null(vm.FileGroup.FileExtensions);
             Assert.Equal("", vm.FileExtensions);

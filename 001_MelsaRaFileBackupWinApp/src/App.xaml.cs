@@ -50,9 +50,10 @@ namespace MelsaRa.FileBackup.WinApp
                         Globals.Log?.Info(WinApp.Properties.Resources.Log_AppStart, ProductVersion.ProductName, ProductVersion.VersionString);
                         if (fResult == false)
                         {
-                            // With invalid arguments the error is logged and no main window is
-                            // created.
+                            // With invalid arguments the error is logged, no main window is
+                            // created and the app shuts down.
                             Globals.Log?.Error("Wrong or invalid parameters: " + string.Join(" ", e.Args));
+                            SafeShutdown();
                         }
                         else
                         {
@@ -92,8 +93,8 @@ namespace MelsaRa.FileBackup.WinApp
         {
             try
             {
-                Globals.Log?.DeInitialize();
                 Globals.Log?.Info(WinApp.Properties.Resources.Log_AppExits, ProductVersion.ProductName, ProductVersion.VersionString);
+                Globals.Log?.DeInitialize();
             }
             catch
             {

@@ -9,7 +9,7 @@ namespace MelsaRa.FileBackup.WinApp.ViewModels
 {
     public class FileGroupViewModel : ObservableObject
     {
-        private static readonly Regex _regex = new Regex("^[0-9a-zA-Z,\r\n ]+$", RegexOptions.Multiline);
+        private static readonly Regex _regex = new Regex("^[0-9a-zA-Z,\r\n ]+$");
 
         public FileGroup FileGroup { get; private set; }
 

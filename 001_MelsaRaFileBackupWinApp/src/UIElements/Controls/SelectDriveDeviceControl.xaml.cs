@@ -155,6 +155,7 @@ namespace MelsaRa.FileBackup.WinApp.UIElements.Controls {
 
         private void UserControl_Unloaded(object sender, RoutedEventArgs e) {
             DispatcherTimer.Stop();
+            DispatcherTimer.Tick -= DispatcherTimer_Tick;
         }
     }
 }
