@@ -124,9 +124,7 @@ namespace MelsaRa.FileBackup.WinApp
                 // OnLastWindowClose. Explicit mode keeps the app alive so the main window can
                 // still open.
                 Current.ShutdownMode = ShutdownMode.OnExplicitShutdown;
-                var eulaDlg = new EULADialog(false)
-                {
-                };
+                var eulaDlg = new EULADialog(false);
                 if (eulaDlg.ShowDialog() == true)
                 {
                     Current.ShutdownMode = ShutdownMode.OnLastWindowClose;

@@ -12,7 +12,7 @@ namespace MelsaRa.FileBackup.WinApp
         public void Execute(object parameter)
         {
             // The cast throws if the application's MainWindow is not a MainWindow.
-            var mainWindow = ((MainWindow)Application.Current.MainWindow);
+            var mainWindow = (MainWindow)Application.Current.MainWindow;
             mainWindow.ToggleVisibility();
         }
 

@@ -63,7 +63,6 @@ namespace MelsaRa.FileBackup.WinApp.Dialogs
 
             LoadAllFileGroupsToDataGrid();
             Loaded += (sender, e) => MoveFocus(new System.Windows.Input.TraversalRequest(System.Windows.Input.FocusNavigationDirection.Next));
-            CenteredWindow.Set(this);
             Title = IsItemAdded ? Properties.Resources.BackupJob_Title_Add : Properties.Resources.BackupJob_Title_Edit;
 
             BackupJobItemVM.PropertyChanged += BackupJobItemVM_PropertyChanged;
@@ -139,8 +138,7 @@ namespace MelsaRa.FileBackup.WinApp.Dialogs
 
         private void SourceItem_BrowseForFolderButton_Click(object sender, RoutedEventArgs e)
         {
-            var selectedPath = "";
-            if (Browse(out selectedPath))
+            if (Browse(out string selectedPath))
             {
                 // The TextBox is bound with UpdateSourceTrigger=PropertyChanged, so this writes
                 // Source and re-runs UpdateDialog.

@@ -56,15 +56,11 @@ namespace MelsaRa.FileBackup.WinApp.Dialogs
 
         private string LoadTextFileFromResources(string filename)
         {
-            string result;
-
             // The name is resolved under the "MelsaRa.FileBackup.WinApp.Resources.eula." prefix. A
             // missing resource gives a null stream, and the StreamReader constructor then throws.
             using (var stream = GetType().Assembly.GetManifestResourceStream($"MelsaRa.FileBackup.WinApp.Resources.eula.{filename}"))
             using (var sr = new System.IO.StreamReader(stream))
-                result = sr.ReadToEnd();
-
-            return result;
+                return sr.ReadToEnd();
         }
 
         private void AcceptEULA_Click(object sender, RoutedEventArgs e)

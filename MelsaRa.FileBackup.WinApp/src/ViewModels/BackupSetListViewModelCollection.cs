@@ -110,14 +110,13 @@ namespace MelsaRa.FileBackup.WinApp.ViewModels
                 }
                 listOfBackupsOrdered[backupItem.Value.CreationTime].Add(backupItem);
             }
-            foreach (System.Collections.Generic.KeyValuePair<DateTime, List<KeyValuePair<Guid, BackupSet>>> group in listOfBackupsOrdered.Reverse())
+            foreach (KeyValuePair<DateTime, List<KeyValuePair<Guid, BackupSet>>> group in listOfBackupsOrdered.Reverse())
             {
-                DateTime key = group.Key;
-                List<KeyValuePair<Guid, BackupSet>> list = listOfBackupsOrdered[key];
+                List<KeyValuePair<Guid, BackupSet>> list = group.Value;
                 BackupSetViewModel backupSetViewModel = null;
                 foreach (KeyValuePair<Guid, BackupSet> item in list)
                 {
-                    BackupJob backupJob = AppConfig.Settings.BackupJobs.Find((BackupJob p) => p.ID == item.Key);
+                    BackupJob backupJob = AppConfig.Settings.BackupJobs.Find(p => p.ID == item.Key);
                     BackupSetViewModel childViewModel = new BackupSetViewModel(item.Value, backupJob);
                     // The root is a separate instance built from the first set of its group. That
                     // first set also appears again among the children.

@@ -74,11 +74,9 @@ namespace MelsaRa.FileBackup.WinApp.ViewModels
             {
                 if (!IsSpecialGoParent)
                 {
-                    var current = IsEnabled;
-                    var newValue = value;
-                    // Compares against the computed state, including HasValue. A null value is
-                    // stored as false.
-                    if (current.GetValueOrDefault() != newValue.GetValueOrDefault() || current.HasValue != newValue.HasValue)
+                    // Compares against the computed state, null included. A null value is stored as
+                    // false.
+                    if (IsEnabled != value)
                     {
                         FileObject.IsEnabled = value == true;
                         RaisePropertyChanged("IsEnabled");

@@ -25,8 +25,7 @@ namespace MelsaRa.FileBackup.WinApp.UIElements.Controls
         /// </summary>
         private void BrowseFolder(string oldFolder)
         {
-            string folder = oldFolder;
-            if (!FileDialogs.BrowseForFolder(out folder))
+            if (!FileDialogs.BrowseForFolder(out string folder))
             {
                 return;
             }

@@ -6,7 +6,6 @@ using MelsaRa.FileBackup.WinApp.ViewModels;
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using FileObjLibEngine = MelsaRa.FileBackup.LibEngine.BusinessLogic.FileObject;
 
 namespace MelsaRa.FileBackup.WinApp.UIElements.Controls {
     /// <summary>

@@ -186,12 +186,12 @@ namespace MelsaRa.FileBackup.WinApp.UIElements.Controls
             // and null for a mix or an empty list. Example: enabled, enabled, disabled gives null.
             bool? enabledLast = null;
 
-            foreach (var file in FileObjectsDataGrid.Items)
+            foreach (FileObjectViewModel file in FileObjectsDataGrid.Items)
             {
                 if (enabledLast == null)
-                    enabledLast = ((FileObjectViewModel)file).IsEnabled;
+                    enabledLast = file.IsEnabled;
 
-                if (enabledLast != ((FileObjectViewModel)file).IsEnabled)
+                if (enabledLast != file.IsEnabled)
                 {
                     enabledLast = null;
                     break;
@@ -209,14 +209,14 @@ namespace MelsaRa.FileBackup.WinApp.UIElements.Controls
             if (UpdatingIsEnabledButton)
                 return;
 
-            foreach (var file in FileObjectsDataGrid.Items)
+            foreach (FileObjectViewModel file in FileObjectsDataGrid.Items)
             {
-                ((FileObjectViewModel)file).IsEnabled = enabled;
+                file.IsEnabled = enabled;
 
-                if (((FileObjectViewModel)file).IsFolder)
-                    foreach (var f in ((FileObjectViewModel)file).FileObject.Children.ToArray())
-                        if (((FileObjectViewModel)file).FullPath == f.Path)
-                            ((FileObjectViewModel)file).IsEnabled = enabled;
+                if (file.IsFolder)
+                    foreach (var f in file.FileObject.Children.ToArray())
+                        if (file.FullPath == f.Path)
+                            file.IsEnabled = enabled;
             }
         }
 
@@ -226,7 +226,7 @@ namespace MelsaRa.FileBackup.WinApp.UIElements.Controls
         /// </summary>
         private void FileObjectsDataGrid_IsEnabled_Click(object sender, RoutedEventArgs e)
         {
-            var clickedButton = (e.Source as CheckBox);
+            var clickedButton = e.Source as CheckBox;
 
             if (!clickedButton.IsChecked.HasValue)
                 clickedButton.IsChecked = false;

@@ -80,8 +80,7 @@ namespace MelsaRa.FileBackup.WinApp.UIElements.Wizards
 
         private void Target_BrowseForFolderButton_Click(object sender, RoutedEventArgs e)
         {
-            string selectedPath = "";
-            if (Browse(out selectedPath))
+            if (Browse(out string selectedPath))
             {
                 SetTargetPath(selectedPath);
             }
