@@ -39,7 +39,7 @@ namespace MelsaRa.FileBackup.WinApp
                 if (AppConfig.Init())
                 {
                     AppStartUI appStartUI = new AppStartUI();
-                    bool fResult = appStartUI.ParseParameters(e.Args);
+                    bool parametersValid = appStartUI.ParseParameters(e.Args);
                     Args = e.Args;
 
                     // Set GUI language
@@ -48,7 +48,7 @@ namespace MelsaRa.FileBackup.WinApp
                     if (EULA_Init())
                     {
                         Globals.Log?.Info(WinApp.Properties.Resources.Log_AppStart, ProductVersion.ProductName, ProductVersion.VersionString);
-                        if (fResult == false)
+                        if (parametersValid == false)
                         {
                             // With invalid arguments the error is logged, no main window is
                             // created and the app shuts down.

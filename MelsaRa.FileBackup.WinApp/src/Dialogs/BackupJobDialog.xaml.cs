@@ -94,9 +94,9 @@ namespace MelsaRa.FileBackup.WinApp.Dialogs
                 FileGroup_AllowOnlySelectedFiles.IsChecked = true;
                 // Disable every group first, so only the IDs stored on the job end up enabled.
                 FileGroupListVM.SetEnabled(false);
-                foreach (Guid FileGroup_Id in BackupJobItemVM.FileGroupIDs)
+                foreach (Guid fileGroupId in BackupJobItemVM.FileGroupIDs)
                 {
-                    FileGroupListVM.SetEnabled(FileGroup_Id, true);
+                    FileGroupListVM.SetEnabled(fileGroupId, true);
                 }
             }
         }

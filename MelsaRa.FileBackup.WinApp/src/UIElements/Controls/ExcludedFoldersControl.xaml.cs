@@ -86,9 +86,9 @@ namespace MelsaRa.FileBackup.WinApp.UIElements.Controls
             {
                 // Entries are removed from the settings, not from the grid, so the selection stays
                 // intact while looping.
-                foreach (ExcludedFolderViewModel excludedfolderview in ExcludedFoldersDataGrid.SelectedItems)
+                foreach (ExcludedFolderViewModel excludedFolderView in ExcludedFoldersDataGrid.SelectedItems)
                 {
-                    AppConfig.Settings.ExcludedFileObjects.Remove(excludedfolderview.ExcludedFolder);
+                    AppConfig.Settings.ExcludedFileObjects.Remove(excludedFolderView.ExcludedFolder);
                 }
                 AppConfig.Save(true);
 

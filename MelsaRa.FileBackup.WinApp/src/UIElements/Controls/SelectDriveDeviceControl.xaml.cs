@@ -20,11 +20,11 @@ namespace MelsaRa.FileBackup.WinApp.UIElements.Controls {
         public static readonly DependencyProperty CheckboxTextProperty =
             DependencyProperty.Register(nameof(CheckboxText), typeof(string), typeof(SelectDriveDeviceControl));
 
-        public static readonly DependencyProperty CheckboxVisibilityTextProperty =
+        public static readonly DependencyProperty CheckboxVisibilityProperty =
             DependencyProperty.Register(nameof(CheckboxVisibility), typeof(Visibility), typeof(SelectDriveDeviceControl));
 
         public static readonly DependencyProperty TargetTypeProperty =
-            DependencyProperty.Register("ControlType", typeof(TargetEnum), typeof(SelectDriveDeviceControl));
+            DependencyProperty.Register(nameof(TargetType), typeof(TargetEnum), typeof(SelectDriveDeviceControl));
 
         public enum TargetEnum {
             BackupTarget,
@@ -42,8 +42,8 @@ namespace MelsaRa.FileBackup.WinApp.UIElements.Controls {
         }
 
         public Visibility CheckboxVisibility {
-            get => (Visibility)GetValue(CheckboxVisibilityTextProperty);
-            set => SetValue(CheckboxVisibilityTextProperty, value);
+            get => (Visibility)GetValue(CheckboxVisibilityProperty);
+            set => SetValue(CheckboxVisibilityProperty, value);
         }
 
         public TargetEnum TargetType {
@@ -103,9 +103,9 @@ namespace MelsaRa.FileBackup.WinApp.UIElements.Controls {
         }
 
         private void OnSelectDeviceButtonClick(object sender, RoutedEventArgs e) {
-            DriveDeviceControl config = (sender as Button).Tag as DriveDeviceControl;
-            if (config != null) {
-                DriveSelectedCallback?.Invoke(config.DiskDrive);
+            DriveDeviceControl control = (sender as Button).Tag as DriveDeviceControl;
+            if (control != null) {
+                DriveSelectedCallback?.Invoke(control.DiskDrive);
             }
         }
 
